@@ -6,7 +6,7 @@ using Point = Autodesk.Revit.DB.XYZ;
 using Polyline = System.Collections.Generic.List<Autodesk.Revit.DB.XYZ>;
 using SeltaZo.Public;
 using HYOpeningCreate.Public;
-using Assist;
+using SeltaZo.Assist;
 using WelviVio.Revit;
 using Autodesk.Revit.DB.Structure;
 namespace SeltaZo.DbOpening
@@ -59,7 +59,7 @@ namespace SeltaZo.DbOpening
                 // A circle has equal width and height, both set to the diameter. MinZ and MaxZ are
                 // both set to the insertion point's Z.
                 openingXML.m_dHeight = openingXML.m_dWidth = dPoleSize;
-                openingXML.m_eOpeningProfile = EOpeningProfile.eCircle;
+                openingXML.m_eOpeningProfile = (int)EOpeningProfile.eCircle;
                 openingXML.m_dMinZ = openingXML.m_dMaxZ = profileCircle.m_position.Z;
                 openingXML.WriteOpeningXData(newFamilyInstnace);
                 trans.Commit();

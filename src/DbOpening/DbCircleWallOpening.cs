@@ -1,4 +1,4 @@
-using Assist;
+using SeltaZo.Assist;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using WelviVio.Revit;

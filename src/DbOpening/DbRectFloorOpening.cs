@@ -1,7 +1,6 @@
-using Assist;
+using SeltaZo.Assist;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.UI;
 using WelviVio.Revit;
 using SeltaZo.DataEnum;
 using SeltaZo.OpeningEX;
@@ -31,7 +30,7 @@ namespace SeltaZo.DbOpening
             Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(doc, "创建矩形洞口");
             try
             {
-                AlriNo.Public.FamilySymbolOperator familySymbolOperator = new AlriNo.Public.FamilySymbolOperator(doc, this);
+                HYOpeningCreate.Public.FamilySymbolOperator familySymbolOperator = new HYOpeningCreate.Public.FamilySymbolOperator(doc, this);
                 // Nothing has been started at this point, so returning early here needs no
                 // rollback.
                 if (!familySymbolOperator.DoCalculate())

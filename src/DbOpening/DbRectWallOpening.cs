@@ -6,7 +6,6 @@ using SeltaZo.OpeningProfile;
 using SeltaZo.Public;
 using Autodesk.Revit.DB;
 using WelviVio.Revit;
-using WelviVio.Revit.Exceptions;
 using SeltaZo.OpeningEX;
 
 namespace SeltaZo.DbOpening
