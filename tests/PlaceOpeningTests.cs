@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using SeltaZo.DbOpening;
 using SeltaZo.OpeningEX;
-using SeltaZo.OpeningProfile;
 using SeltaZo.Public;
 using WGkqoiJqJFXJubfZhO;
 using WelviVio.Revit;

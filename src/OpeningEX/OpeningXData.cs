@@ -40,7 +40,7 @@ namespace SeltaZo.OpeningEX
                 SchemaBuilder builder = new SchemaBuilder(m_guidSchema);
                 builder.SetSchemaName(nameof(OpeningXData));
                 builder.AddSimpleField(nameof(m_eOpeningProfile), typeof(int));
-                foreach ((string strName, double dValue) in doubleFields)
+                foreach ((string strName, _) in doubleFields)
                 {
                     builder.AddSimpleField(strName, typeof(double));
                 }

@@ -217,7 +217,7 @@ namespace Autodesk.Revit.Creation
             {
                 throw new ArgumentException("The curve is not in the sketch plane.");
             }
-            return new ModelCurve(m_document, curve, sketchPlane);
+            return new ModelCurve(m_document, curve);
         }
     }
 }

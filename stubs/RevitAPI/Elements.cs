@@ -249,14 +249,12 @@ namespace Autodesk.Revit.DB
 
     public class ModelCurve : Element
     {
-        internal ModelCurve(Document document, Curve curve, SketchPlane sketchPlane) : base(document)
+        internal ModelCurve(Document document, Curve curve) : base(document)
         {
             GeometryCurve = curve;
-            SketchPlane = sketchPlane;
         }
 
         public Curve GeometryCurve { get; }
-        public SketchPlane SketchPlane { get; }
         public Element LineStyle { get; set; }
     }
 }
