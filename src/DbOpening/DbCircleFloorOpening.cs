@@ -68,7 +68,7 @@ namespace SeltaZo.DbOpening
             catch (Exception)
             {
                 elem3D = null;
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
                 return false;
             }
             return true;
@@ -137,7 +137,7 @@ namespace SeltaZo.DbOpening
             }
             catch (Exception)
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
                 elemPreview= null;
             }
             return false;
@@ -238,13 +238,13 @@ namespace SeltaZo.DbOpening
                     // by the separate top, middle and bottom parameters.
                     para.Set("");
                 }
-                // Any exception, including a non-FamilyInstance elem, leads to a rollback with no
+                // Any exception, including a non-FamilyInstance elem, ends in the catch with no
                 // error reported to the caller.
                 trans.Commit();
             }
             catch
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
             }
         }
         public override string GetDimLabelItemFloor(DataEnum.EDimItemType eDimItemTyppe, string strFloorLevel, Autodesk.Revit.DB.Floor floor)
@@ -427,7 +427,7 @@ namespace SeltaZo.DbOpening
             }
             catch
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
             }
         }
 

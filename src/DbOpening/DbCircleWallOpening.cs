@@ -94,7 +94,7 @@ namespace SeltaZo.DbOpening
                 // The transaction may not have started yet when this runs, for example when
                 // NewFamilyInstance's setup throws before Start.
                 elem3D = null;
-                transaction.RollBack();
+                if (transaction.HasStarted()) transaction.RollBack();
                 return false;
             }
         }
@@ -171,7 +171,7 @@ namespace SeltaZo.DbOpening
             }
             catch (Exception)
             {
-                transaction.RollBack();
+                if (transaction.HasStarted()) transaction.RollBack();
                 elemPreview = null;
                 return false;
             }
@@ -329,8 +329,8 @@ namespace SeltaZo.DbOpening
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void AddSharedParameters(Element elem, string strFloorLevel)
         {
-            // Calling this while another transaction is already open makes Start throw, and the
-            // catch then rolls back a transaction that never started.
+            // Calling this while another transaction is already open makes Start throw; the
+            // catch then rolls back only a transaction that has started.
             Transaction transaction = new Transaction(elem.Document, w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6048));
             try
             {
@@ -377,7 +377,7 @@ namespace SeltaZo.DbOpening
             }
             catch
             {
-                transaction.RollBack();
+                if (transaction.HasStarted()) transaction.RollBack();
             }
         }
 
@@ -431,7 +431,7 @@ namespace SeltaZo.DbOpening
             }
             catch
             {
-                transaction.RollBack();
+                if (transaction.HasStarted()) transaction.RollBack();
             }
         }
 

@@ -76,7 +76,7 @@ namespace SeltaZo.DbOpening
             catch (Exception)
             {
                 elem3D = null;
-                transaction.RollBack();
+                if (transaction.HasStarted()) transaction.RollBack();
                 return false;
             }
             return true;
@@ -182,7 +182,7 @@ namespace SeltaZo.DbOpening
             }
             catch (Exception)
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
                 elemPreview = null;
                 return false;
             }
@@ -261,7 +261,7 @@ namespace SeltaZo.DbOpening
             }
             catch
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
             }
 
         }

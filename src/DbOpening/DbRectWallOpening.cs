@@ -92,7 +92,7 @@ namespace SeltaZo.DbOpening
             catch (Exception)
             {
                 elem3D = null;
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
                 return false;
             }
 
@@ -215,7 +215,7 @@ namespace SeltaZo.DbOpening
             }
             catch (System.Exception)
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
                 elemPreview = null;
             }
             return false;
@@ -315,7 +315,7 @@ namespace SeltaZo.DbOpening
             }
             catch
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
             }
         }
 

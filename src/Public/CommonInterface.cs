@@ -23,7 +23,7 @@ namespace SeltaZo.Public
             }
             catch (Exception)
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
                 return false;
             }
         }
@@ -76,7 +76,7 @@ namespace SeltaZo.Public
             }
             catch (Exception)
             {
-                trans.RollBack();
+                if (trans.HasStarted()) trans.RollBack();
                 return false;
             }
         }

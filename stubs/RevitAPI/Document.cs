@@ -66,6 +66,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document m_document;
         private int m_elementCountAtStart;
+        private bool m_bStarted;
 
         public Transaction(Document document, string name)
         {
@@ -80,7 +81,13 @@ namespace Autodesk.Revit.DB
             }
             m_document.OpenTransaction = this;
             m_elementCountAtStart = m_document.Elements.Count;
+            m_bStarted = true;
         }
+
+        /// <summary>
+        /// True once Start has succeeded, also after the transaction has ended.
+        /// </summary>
+        public bool HasStarted() => m_bStarted;
 
         public void Commit()
         {
@@ -92,13 +99,14 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// Drops the elements created since Start; does nothing when this transaction is not open.
+        /// Drops the elements created since Start; throws, as Revit does, when this transaction
+        /// is not open.
         /// </summary>
         public void RollBack()
         {
             if (m_document.OpenTransaction != this)
             {
-                return;
+                throw new InvalidOperationException("The transaction has not been started.");
             }
             m_document.Elements.RemoveRange(m_elementCountAtStart, m_document.Elements.Count - m_elementCountAtStart);
             m_document.OpenTransaction = null;
