@@ -41,6 +41,19 @@ namespace Openings.Tests
             Assert.Equal(1.0, Math.Abs(faces[0] - faces[1]), 9);
         }
 
+        [Theory]
+        [InlineData("RectWall")]
+        [InlineData("RectFloor")]
+        public void PreviewOfUnreadableSizeFails(string strKind)
+        {
+            PreViewScene preViewScene = new PreViewScene { m_doc = m_scene.m_doc, m_offset = 0.1 };
+            DbFamilyOpening opening = m_scene.Make(strKind);
+            opening.m_profile.m_dPoleSize = "大";
+
+            Assert.False(opening.CreateOpeningPreviewInstance(out Element elemPreview, preViewScene));
+            Assert.Null(elemPreview);
+        }
+
         private List<XYZ> OutLine3D(string strKind, ref Transform transform, XYZ location = null)
         {
             List<XYZ> lstPt = new List<XYZ>();
