@@ -24,20 +24,20 @@ namespace SeltaZo.DbOpening
                 return false;
             }
             Document doc = viewPlan.Document;
-            OpeningEX.OpeningXData openingXML = new OpeningEX.OpeningXData();
-            GetOpeningXDataBase(ref openingXML); 
+            OpeningEX.OpeningXData openingXData = new OpeningEX.OpeningXData();
+            GetOpeningXDataBase(ref openingXData); 
             Transaction trans = new Transaction(doc, "创建圆形洞口");
             try
             {
                 
-                FamilySymbolOperator familySymbol1 = new FamilySymbolOperator(doc, this);
-                if (!familySymbol1.DoCalculate())
+                FamilySymbolOperator familySymbolOperator = new FamilySymbolOperator(doc, this);
+                if (!familySymbolOperator.DoCalculate())
                 {
                     // Returns before trans.Start(), so no transaction is left open when the family
                     // symbol cannot be calculated.
                     return false;
                 }
-                FamilySymbol symbol = familySymbol1.GetFamilySymble();
+                FamilySymbol symbol = familySymbolOperator.GetFamilySymble();
 
                 OpeningProfile.OpeningProfileCircle profileCircle = m_profile as OpeningProfile.OpeningProfileCircle;
                 trans.Start();
@@ -47,23 +47,23 @@ namespace SeltaZo.DbOpening
                 Level level = doc.GetElement(host.LevelId) as Level;
                 // The symbol has to be active before NewFamilyInstance can place it.
                 UnifiedModified.ActivateFamilySymbol(symbol);
-                FamilyInstance newFamilyInstnace = doc.Create.NewFamilyInstance(profileCircle.m_position, symbol, host,
+                FamilyInstance newFamilyInstance = doc.Create.NewFamilyInstance(profileCircle.m_position, symbol, host,
                     level, StructuralType.NonStructural);
                 double dPoleSize = 0;
 
                 // m_dPoleSize is stored as a string. A value that cannot be parsed throws, and the
                 // catch below rolls the transaction back.
                 dPoleSize = double.Parse(profileCircle.m_dPoleSize);
-                newFamilyInstnace.GetParameter("直径").Set(dPoleSize);
+                newFamilyInstance.GetParameter("直径").Set(dPoleSize);
 
                 // A circle has equal width and height, both set to the diameter. MinZ and MaxZ are
                 // both set to the insertion point's Z.
-                openingXML.m_dHeight = openingXML.m_dWidth = dPoleSize;
-                openingXML.m_eOpeningProfile = (int)EOpeningProfile.eCircle;
-                openingXML.m_dMinZ = openingXML.m_dMaxZ = profileCircle.m_position.Z;
-                openingXML.WriteOpeningXData(newFamilyInstnace);
+                openingXData.m_dHeight = openingXData.m_dWidth = dPoleSize;
+                openingXData.m_eOpeningProfile = (int)EOpeningProfile.eCircle;
+                openingXData.m_dMinZ = openingXData.m_dMaxZ = profileCircle.m_position.Z;
+                openingXData.WriteOpeningXData(newFamilyInstance);
                 trans.Commit();
-                elem3D = newFamilyInstnace;
+                elem3D = newFamilyInstance;
             }
             catch (Exception)
             {
@@ -89,40 +89,38 @@ namespace SeltaZo.DbOpening
         public override bool CreateOpeningPreviewInstance(out Autodesk.Revit.DB.Element elemPreview, PreViewScene preViewScene)
         {
             OpeningProfile.OpeningProfileCircle circle = m_profile as OpeningProfile.OpeningProfileCircle;
-            Point translation = circle.m_position;
-            Point rotation = XYZ.BasisZ;
-            double modelUnits1 = 1.0;
-            // Radius is half of m_dCutDiameter. modelUnits1 is 1.0, so it does not scale the
-            // value.
-            double modelUnits2 = circle.m_dCutDiameter * modelUnits1 / 2;
+            Point position = circle.m_position;
+            Point normal = XYZ.BasisZ;
+            // Radius is half of m_dCutDiameter.
+            double dRadius = circle.m_dCutDiameter / 2;
             var trans = new Transaction(preViewScene.m_doc, "创建预览洞口圆");
             try
             {
                 // The first outline circle sits m_offset above the opening point. The second sits
                 // m_dHostWidth + m_offset below it, facing down, so the slab lies between the two
                 // circles.
-                Point location1 = translation + rotation * preViewScene.m_offset;
-                Autodesk.Revit.DB.Plane geomPlane1 = RevitVersionFuncs.CreatePlanByNormalAndOrigin(rotation, location1);
-                if (geomPlane1 == null)
+                Point location1 = position + normal * preViewScene.m_offset;
+                Autodesk.Revit.DB.Plane geomPlane = RevitVersionFuncs.CreatePlanByNormalAndOrigin(normal, location1);
+                if (geomPlane == null)
                 {
                     elemPreview= null;
                     return false;
                 }
-                List<ElementId> elempreviewLst1 = new List<ElementId>();
-                if (!CommonInterface.CreateModelCurve(modelUnits2, preViewScene.m_doc, geomPlane1, ref elempreviewLst1, preViewScene.m_modelLineElemId))
+                List<ElementId> lstCurveIds = new List<ElementId>();
+                if (!CommonInterface.CreateModelCurve(dRadius, preViewScene.m_doc, geomPlane, ref lstCurveIds, preViewScene.m_modelLineElemId))
                 {
                     elemPreview= null;
                     return false;
                 }
                 
-                Point location2 = translation + rotation.Negate() * (m_dHostWidth + preViewScene.m_offset);
-                geomPlane1 = RevitVersionFuncs.CreatePlanByNormalAndOrigin(rotation.Negate(), location2);
-                if (geomPlane1 == null)
+                Point location2 = position + normal.Negate() * (m_dHostWidth + preViewScene.m_offset);
+                geomPlane = RevitVersionFuncs.CreatePlanByNormalAndOrigin(normal.Negate(), location2);
+                if (geomPlane == null)
                 {
                     elemPreview = null;
                     return false;
                 }
-                if (!CommonInterface.CreateModelCurve(modelUnits2, preViewScene.m_doc, geomPlane1, ref elempreviewLst1, preViewScene.m_modelLineElemId))
+                if (!CommonInterface.CreateModelCurve(dRadius, preViewScene.m_doc, geomPlane, ref lstCurveIds, preViewScene.m_modelLineElemId))
                 {
                     elemPreview = null;
                     return false;
@@ -131,7 +129,7 @@ namespace SeltaZo.DbOpening
                 // The model curves are created before this transaction starts. Only the grouping
                 // of the collected ids happens inside it.
                 trans.Start();
-                elemPreview = preViewScene.m_doc.Create.NewGroup(elempreviewLst1);
+                elemPreview = preViewScene.m_doc.Create.NewGroup(lstCurveIds);
                 trans.Commit();
                 return true;
             }
@@ -269,31 +267,31 @@ namespace SeltaZo.DbOpening
             string strElev = string.Empty;
             // Default height in metres, taken from the opening point minus the slab thickness. The
             // level-based branches below replace this value when they find a matching level.
-            double tpHeightMM = AssistFunc.feetToMM(outLine.m_position.Z - floorThickness) / 1000.0;
+            double dElev = AssistFunc.feetToMM(outLine.m_position.Z - floorThickness) / 1000.0;
             
-            Element hostElem = outLine.m_cutElement;
+            Element cutElem = outLine.m_cutElement;
 
-            FilteredElementCollector floorLevelCollector = new FilteredElementCollector(hostElem.Document).WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Levels)).WhereElementIsNotElementType();
+            FilteredElementCollector floorLevelCollector = new FilteredElementCollector(cutElem.Document).WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Levels)).WhereElementIsNotElementType();
 
             // checkLevel picks the reference for the elevation. 0 means the host's "HY_主体底部标高"
             // level, 1 means absolute project zero, and any other value means the level named in
             // strSelLevel.
             if (OpeningProfile.OpeningProfileBase.PublicPageData.checkLevel == 0)
             {
-                IList<Parameter> btOrderP = hostElem.GetOrderedParameters();
+                IList<Parameter> lstParas = cutElem.GetOrderedParameters();
                 // The parameter is searched for by name among the ordered parameters first. If it
                 // is not found, or no level name matches, the default value from above is kept.
-                bool bl = false;
-                foreach (Autodesk.Revit.DB.Parameter paraPara in btOrderP)
+                bool hasBtmLevel = false;
+                foreach (Autodesk.Revit.DB.Parameter para in lstParas)
                 {
-                    if (paraPara.Definition.Name == "HY_主体底部标高")
+                    if (para.Definition.Name == "HY_主体底部标高")
                     {
-                        bl = true;
+                        hasBtmLevel = true;
                     }
                 }
-                if (bl)
+                if (hasBtmLevel)
                 { 
-                    Parameter pBtmLevel = hostElem.GetParameter("HY_主体底部标高");
+                    Parameter pBtmLevel = cutElem.GetParameter("HY_主体底部标高");
                     if (pBtmLevel != null)
                     { 
                         string strBtmLevel = pBtmLevel.AsValueString();
@@ -302,7 +300,7 @@ namespace SeltaZo.DbOpening
                             Level floorLevelFloor = floorLevel as Level;
                             if (strBtmLevel == floorLevelFloor.Name)
                             {
-                                tpHeightMM= AssistFunc.feetToMM(outLine.m_position.Z - floorLevelFloor.Elevation) / 1000.0;
+                                dElev= AssistFunc.feetToMM(outLine.m_position.Z - floorLevelFloor.Elevation) / 1000.0;
                                 break;
                             }
                             
@@ -314,7 +312,7 @@ namespace SeltaZo.DbOpening
             }
             else if (OpeningProfile.OpeningProfileBase.PublicPageData.checkLevel == 1)
             {
-                tpHeightMM=AssistFunc.feetToMM(outLine.m_position.Z) / 1000.0;
+                dElev=AssistFunc.feetToMM(outLine.m_position.Z) / 1000.0;
             }
             else //HY_洞口_洞口底部标高 选择当前标高
             {
@@ -330,37 +328,37 @@ namespace SeltaZo.DbOpening
                         blockElev = floorLevelFloor.Elevation;
                     }
                 }
-                tpHeightMM = AssistFunc.feetToMM(outLine.m_position.Z - blockElev) / 1000.0;
+                dElev = AssistFunc.feetToMM(outLine.m_position.Z - blockElev) / 1000.0;
             }
             
             // floorThickness is already in feet, so dividing by 1000 before the foot-to-millimetre
-            // conversion gives the thickness in metres. For a 200 mm slab, tpRX is about 0.2,
-            // which matches tpHeightMM, also in metres.
-            double tpRX = AssistFunc.feetToMM(floorThickness / 1000);
+            // conversion gives metres. For a slab shown as "200", dOffset is 0.1, in metres as
+            // dElev is.
+            double dOffset = AssistFunc.feetToMM(floorThickness / 1000);
             // Moves the middle value down by one thickness. Top then becomes the pre-shift value
             // and bottom sits two thicknesses below it. The three labels are therefore spaced one
             // slab thickness apart.
-            tpHeightMM = tpHeightMM - tpRX;
+            dElev = dElev - dOffset;
             //洞口高程值-上
-            double tpHeightMM_Top = tpHeightMM + tpRX;
+            double dElevTop = dElev + dOffset;
             //洞口高程值-下
-            double tpHeightMM_Bottom = tpHeightMM - tpRX;
+            double dElevBottom = dElev - dOffset;
             //楼层转相对
             if (strFloorLevel != "结构基础")
             {
-                TransformElev2Relative(ref tpHeightMM, ref tpHeightMM_Top, ref tpHeightMM_Bottom, strFloorLevel);
+                TransformElev2Relative(ref dElev, ref dElevTop, ref dElevBottom, strFloorLevel);
             }
             //生成字符串返回
             switch (eDimItemTyppe)
             {
                 case DataEnum.EDimItemType.eTop:
-                    strElev = "Elev " + (tpHeightMM_Top).ToString("0.000");
+                    strElev = "Elev " + (dElevTop).ToString("0.000");
                     break;
                 case DataEnum.EDimItemType.eMid:
-                    strElev = "Elev " + (tpHeightMM).ToString("0.000");
+                    strElev = "Elev " + (dElev).ToString("0.000");
                     break;
                 case DataEnum.EDimItemType.eBottom:
-                    strElev = "Elev " + (tpHeightMM_Bottom).ToString("0.000");
+                    strElev = "Elev " + (dElevBottom).ToString("0.000");
                     break;
             }
             // An item type outside Top, Mid and Bottom returns an empty string.
