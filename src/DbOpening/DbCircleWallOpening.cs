@@ -44,7 +44,7 @@ namespace SeltaZo.DbOpening
                 // Symbol resolution runs before the transaction starts, so a failure here returns
                 // without opening a transaction.
                 if (!familySymbolOperator.DoCalculate()) return false;
-                FamilySymbol familySymble = familySymbolOperator.GetFamilySymble();
+                FamilySymbol familySymbol = familySymbolOperator.GetFamilySymble();
                 transaction.Start();
                 OpeningProfileCircle openingProfileCircle = m_profile as OpeningProfileCircle;
                 // Assumes the host id resolves to a wall; any other element makes the next line
@@ -52,13 +52,13 @@ namespace SeltaZo.DbOpening
                 Wall wall = doc.GetElement(m_strHostUniqueId) as Wall;
                 Level level = doc.GetElement(wall.LevelId) as Level;
                 // A family symbol must be active before an instance of it can be placed.
-                UnifiedModified.ActivateFamilySymbol(familySymble);
-                FamilyInstance familyInstance = doc.Create.NewFamilyInstance(openingProfileCircle.m_position, familySymble, wall, level, StructuralType.NonStructural);
-                double num = 0.0;
+                UnifiedModified.ActivateFamilySymbol(familySymbol);
+                FamilyInstance familyInstance = doc.Create.NewFamilyInstance(openingProfileCircle.m_position, familySymbol, wall, level, StructuralType.NonStructural);
+                double dRadius = 0.0;
                 // m_dPoleSize is a diameter text in internal feet; half of it is the radius. For
                 // example "0.5" gives a radius of 0.25 ft. Text that is not a number throws and
                 // rolls back.
-                num = double.Parse(openingProfileCircle.m_dPoleSize) / 2.0;
+                dRadius = double.Parse(openingProfileCircle.m_dPoleSize) / 2.0;
                 // Three parameter names are tried in turn; the radius goes to the first one the
                 // family defines, and nothing is set if none exists.
                 Parameter parameter = familyInstance.GetParameter(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6144));
@@ -72,16 +72,16 @@ namespace SeltaZo.DbOpening
                 }
                 if (parameter != null)
                 {
-                    parameter.Set(num);
+                    parameter.Set(dRadius);
                 }
-                openingXData.m_eOpeningProfile = 0;
+                openingXData.m_eOpeningProfile = (int)EOpeningProfile.eCircle;
                 openingXData.m_dPenetrationThickness = 0.0;
                 // A circle's bounding width and height both equal its diameter.
-                openingXData.m_dHeight = (openingXData.m_dWidth = 2.0 * num);
+                openingXData.m_dHeight = openingXData.m_dWidth = 2.0 * dRadius;
                 // The vertical extent is the centre Z plus or minus the radius. For example Z 10
                 // with radius 0.25 gives 9.75 to 10.25.
-                openingXData.m_dMinZ = openingProfileCircle.m_position.Z - num;
-                openingXData.m_dMaxZ = openingProfileCircle.m_position.Z + num;
+                openingXData.m_dMinZ = openingProfileCircle.m_position.Z - dRadius;
+                openingXData.m_dMaxZ = openingProfileCircle.m_position.Z + dRadius;
                 // Writing the extended data inside the same transaction keeps the instance and its
                 // data together if the commit fails.
                 openingXData.WriteOpeningXData(familyInstance);
@@ -124,10 +124,9 @@ namespace SeltaZo.DbOpening
             XYZ position = openingProfileCircle.m_position;
             XYZ directionProfile = openingProfileCircle.m_directionProfile;
             XYZ.BasisZ.CrossProduct(directionProfile);
-            double num = 1.0;
             // The outline uses the cut diameter, which may differ from the pole size used for the
             // real instance.
-            double radius = openingProfileCircle.m_dCutDiameter * num / 2.0;
+            double radius = openingProfileCircle.m_dCutDiameter / 2.0;
             Transaction transaction = new Transaction(preViewScene.m_doc, "创建开洞预览线");
             try
             {
@@ -140,10 +139,10 @@ namespace SeltaZo.DbOpening
                     elemPreview = null;
                     return false;
                 }
-                List<ElementId> list = new List<ElementId>();
+                List<ElementId> lstCurveIds = new List<ElementId>();
                 // Both circles collect their curve ids in the same list so that one group holds
                 // the two faces.
-                if (!CommonInterface.CreateModelCurve(radius, preViewScene.m_doc, plane, ref list, preViewScene.m_modelLineElemId))
+                if (!CommonInterface.CreateModelCurve(radius, preViewScene.m_doc, plane, ref lstCurveIds, preViewScene.m_modelLineElemId))
                 {
                     elemPreview = null;
                     return false;
@@ -157,7 +156,7 @@ namespace SeltaZo.DbOpening
                     elemPreview = null;
                     return false;
                 }
-                if (!CommonInterface.CreateModelCurve(radius, preViewScene.m_doc, plane, ref list, preViewScene.m_modelLineElemId))
+                if (!CommonInterface.CreateModelCurve(radius, preViewScene.m_doc, plane, ref lstCurveIds, preViewScene.m_modelLineElemId))
                 {
                     elemPreview = null;
                     return false;
@@ -165,7 +164,7 @@ namespace SeltaZo.DbOpening
                 // Only the grouping is wrapped in this transaction; the curve helper is called
                 // outside it.
                 transaction.Start();
-                elemPreview = preViewScene.m_doc.Create.NewGroup(list);
+                elemPreview = preViewScene.m_doc.Create.NewGroup(lstCurveIds);
                 transaction.Commit();
                 return true;
             }
@@ -239,41 +238,38 @@ namespace SeltaZo.DbOpening
                 // parameter as is.
                 return null;
             }
-            double num = double.Parse(openingProfileCircle.m_dPoleSize) / 2.0;
-            string value = string.Empty;
-            string value2 = string.Empty;
+            double dRadius = double.Parse(openingProfileCircle.m_dPoleSize) / 2.0;
+            string strLabel = string.Empty;
             // Feet to millimetres, then to metres. For example Z 10 ft is 3048 mm, which is 3.048
             // m.
-            double num2 = (AssistFunc.feetToMM(openingProfileCircle.m_position.Z) / 1000.0);
+            double dElev = AssistFunc.feetToMM(openingProfileCircle.m_position.Z) / 1000.0;
             Element cutElement = openingProfileCircle.m_cutElement;
-            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(cutElement.Document).WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Levels)).WhereElementIsNotElementType();
-            double num3;
-            double num4;
+            FilteredElementCollector levelCollector = new FilteredElementCollector(cutElement.Document).WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Levels)).WhereElementIsNotElementType();
             if (OpeningProfileBase.PublicPageData.checkLevel == 0)
             {
                 IList<Parameter> orderedParameters = cutElement.GetOrderedParameters();
-                bool flag = false;
-                foreach (Parameter item in orderedParameters)
+                bool hasLevelPara = false;
+                foreach (Parameter para in orderedParameters)
                 {
-                    if (item.Definition.Name == w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6132))
+                    if (para.Definition.Name == w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6132))
                     {
-                        flag = true;
+                        hasLevelPara = true;
                     }
                 }
                 // If the host has no such parameter or no level matches, the absolute elevation
                 // from above is kept.
-                if (flag)
+                if (hasLevelPara)
                 {
                     Parameter parameter = cutElement.GetParameter(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6132));
                     if (parameter != null)
                     {
-                        string strValue = parameter.AsValueString();
-                        foreach (Element item2 in filteredElementCollector)
+                        string strLevelName = parameter.AsValueString();
+                        foreach (Element elemLevel in levelCollector)
                         {
-                            Level level = item2 as Level;
-                            if (strValue == level.Name)
+                            Level level = elemLevel as Level;
+                            if (strLevelName == level.Name)
                             {
-                                num2 = (AssistFunc.feetToMM(openingProfileCircle.m_position.Z - level.Elevation) / 1000.0);
+                                dElev = AssistFunc.feetToMM(openingProfileCircle.m_position.Z - level.Elevation) / 1000.0;
                                 break;
                             }
                         }
@@ -282,48 +278,48 @@ namespace SeltaZo.DbOpening
             }
             else if (OpeningProfileBase.PublicPageData.checkLevel == 1)
             {
-                num2 = (AssistFunc.feetToMM(openingProfileCircle.m_position.Z) / 1000.0);
+                dElev = AssistFunc.feetToMM(openingProfileCircle.m_position.Z) / 1000.0;
             }
             else
             {
-                double num5 = 0.0;
+                double dLevelElev = 0.0;
                 string strSelLevel = OpeningProfileBase.PublicPageData.strSelLevel;
-                foreach (Element item3 in filteredElementCollector)
+                foreach (Element elemLevel in levelCollector)
                 {
-                    Level level2 = item3 as Level;
-                    // If no level name matches, num5 stays 0 and the elevation stays absolute;
+                    Level level = elemLevel as Level;
+                    // If no level name matches, dLevelElev stays 0 and the elevation is absolute;
                     // when several match, the last one wins.
-                    if (strSelLevel == level2.Name)
+                    if (strSelLevel == level.Name)
                     {
-                        num5 = level2.Elevation;
+                        dLevelElev = level.Elevation;
                     }
                 }
-                num2 = (AssistFunc.feetToMM(openingProfileCircle.m_position.Z - num5) / 1000.0);
+                dElev = AssistFunc.feetToMM(openingProfileCircle.m_position.Z - dLevelElev) / 1000.0;
             }
             // Top and bottom are the centre plus or minus the radius in metres. For example a
             // centre of 3.048 with a 0.25 ft radius (0.0762 m) gives 3.1242 and 2.9718.
-            num3 = num2 + AssistFunc.feetToMM(num) / 1000.0;
-            num4 = num2 - AssistFunc.feetToMM(num) / 1000.0;
+            double dElevTop = dElev + AssistFunc.feetToMM(dRadius) / 1000.0;
+            double dElevBottom = dElev - AssistFunc.feetToMM(dRadius) / 1000.0;
             if (strFloorLevel != w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(5994))
             {
                 // Unless the floor level equals the sentinel text, all three values are shifted
                 // together to be relative to that floor.
-                TransformElev2Relative(ref num2, ref num3, ref num4, strFloorLevel);
+                TransformElev2Relative(ref dElev, ref dElevTop, ref dElevBottom, strFloorLevel);
             }
             switch (eDimItemTyppe)
             {
                 case EDimItemType.eTop:
-                    value2 = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6004) + num3.ToString(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6016));
+                    strLabel = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6004) + dElevTop.ToString(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6016));
                     break;
                 case EDimItemType.eMid:
-                    value2 = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6024) + num2.ToString(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6016));
+                    strLabel = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6024) + dElev.ToString(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6016));
                     break;
                 case EDimItemType.eBottom:
-                    value2 = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6036) + num4.ToString(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6016));
+                    strLabel = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6036) + dElevBottom.ToString(w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6016));
                     break;
             }
             // An item type other than top, mid or bottom returns an empty string.
-            return value2;
+            return strLabel;
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -443,8 +439,8 @@ namespace SeltaZo.DbOpening
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void GetProfileOutLine3D(ref List<XYZ> lstOutLineView3DPt, ref Transform transform, bool isAddExtend, XYZ location = null)
         {
-            List<XYZ> list = new List<XYZ>();
-            m_profile.GetProfileOutLineOnXOY(ref list, isAddExtend);
+            List<XYZ> lstOutLineOnXOY = new List<XYZ>();
+            m_profile.GetProfileOutLineOnXOY(ref lstOutLineOnXOY, isAddExtend);
             if (transform == null)
             {
                 transform = Transform.CreateRotation(XYZ.BasisZ, 0.0);
@@ -458,9 +454,9 @@ namespace SeltaZo.DbOpening
             {
                 transform.Origin = location;
             }
-            foreach (XYZ item in list)
+            foreach (XYZ pt in lstOutLineOnXOY)
             {
-                lstOutLineView3DPt.Add(transform.OfPoint(item));
+                lstOutLineView3DPt.Add(transform.OfPoint(pt));
             }
         }
 
