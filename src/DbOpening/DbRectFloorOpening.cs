@@ -18,7 +18,7 @@ namespace SeltaZo.DbOpening
         {
             elem2D = null;
             elem3D = null;
-            Autodesk.Revit.DB.View view_2d = ViewScene.m_viewOpening2D as Autodesk.Revit.DB.View;
+            Autodesk.Revit.DB.View view_2d = ViewScene.m_viewOpening2D;
             if (view_2d == null)
             {
                 elem3D = null;
@@ -59,7 +59,7 @@ namespace SeltaZo.DbOpening
                 Autodesk.Revit.DB.Line axis = Autodesk.Revit.DB.Line.CreateBound(profileRect.m_position + Autodesk.Revit.DB.XYZ.BasisZ, profileRect.m_position);
                 ElementTransformUtils.RotateElement(doc, ins.Id, axis, profileRect.m_angle);
 
-                openingXData.m_eOpeningProfile = 1;
+                openingXData.m_eOpeningProfile = (int)EOpeningProfile.eRect;
                 openingXData.m_dHeight = lenthOfY;
                 openingXData.m_dWidth = lenthOfX;
                 openingXData.m_dAngle = profileRect.m_angle;
@@ -277,20 +277,20 @@ namespace SeltaZo.DbOpening
             }
             // The floor's "结构厚度" value is read as its display string and then divided by 609.6.
             // The same figure is used twice: subtracted from Z for the default height, and again
-            // further down as outSideHeight.
-            double sideHeightInit = double.Parse(floor.GetParameter("结构厚度").AsValueString()) / 609.6;
+            // further down as dOffset.
+            double floorThickness = double.Parse(floor.GetParameter("结构厚度").AsValueString()) / 609.6;
             string dimLabelItem = string.Empty;
             // This default is kept only when checkLevel is 0 and the cut element has no matching
             // "标高" level.
-            double sideHeight = AssistFunc.feetToMM(profileRect.m_position.Z - sideHeightInit) / 1000;
-            Element hostElem0 = profileRect.m_cutElement;
-            FilteredElementCollector collector = new FilteredElementCollector(hostElem0.Document);
+            double dElev = AssistFunc.feetToMM(profileRect.m_position.Z - floorThickness) / 1000;
+            Element cutElem = profileRect.m_cutElement;
+            FilteredElementCollector collector = new FilteredElementCollector(cutElem.Document);
             IList<Element> lstLevels = collector.WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Levels)).WhereElementIsNotElementType().ToElements();
             // checkLevel selects the reference. 0 uses the level named by the cut element's "标高"
             // parameter. 1 uses absolute Z. Any other value uses the level named in strSelLevel.
             if (OpeningProfile.OpeningProfileBase.PublicPageData.checkLevel == 0)
             {
-                IList<Parameter> lstParas = hostElem0.GetOrderedParameters();
+                IList<Parameter> lstParas = cutElem.GetOrderedParameters();
                 bool hasLevel = false;
                 foreach (Parameter para in lstParas)
                 {
@@ -304,7 +304,7 @@ namespace SeltaZo.DbOpening
                 }
                 if (hasLevel)
                 {
-                    Parameter paraLevel = hostElem0.GetParameter("标高");
+                    Parameter paraLevel = cutElem.GetParameter("标高");
                     if (paraLevel != null)
                     {
                         string strlevel = paraLevel.AsValueString();
@@ -315,7 +315,7 @@ namespace SeltaZo.DbOpening
                             // string. Only the first match is used.
                             if (strlevel == level.Name)
                             {
-                                sideHeight = AssistFunc.feetToMM(profileRect.m_position.Z - level.Elevation) / 1000;
+                                dElev = AssistFunc.feetToMM(profileRect.m_position.Z - level.Elevation) / 1000;
                                 break;
                             }
                         }
@@ -324,7 +324,7 @@ namespace SeltaZo.DbOpening
             }
             else if (OpeningProfile.OpeningProfileBase.PublicPageData.checkLevel == 1)
             {
-                sideHeight = AssistFunc.feetToMM(profileRect.m_position.Z) / 1000;
+                dElev = AssistFunc.feetToMM(profileRect.m_position.Z) / 1000;
             }
             else
             {
@@ -340,23 +340,23 @@ namespace SeltaZo.DbOpening
                         selLevelZ = level.Elevation;
                     }
                 }
-                sideHeight = AssistFunc.feetToMM(profileRect.m_position.Z - selLevelZ) / 1000;
+                dElev = AssistFunc.feetToMM(profileRect.m_position.Z - selLevelZ) / 1000;
             }
 
             // Example: a thickness figure of 0.25 becomes 0.25 / 1000 feet, converted to
             // millimetres.
-            double outSideHeight = AssistFunc.feetToMM(sideHeightInit / 1000);
+            double dOffset = AssistFunc.feetToMM(floorThickness / 1000);
             // The middle value drops by the offset, and the top adds it back. So the top equals
             // the height before this step, and the bottom sits two offsets below it.
-            sideHeight -= outSideHeight;
-            double positionZTop = sideHeight + outSideHeight;
-            double positionZBottom = sideHeight - outSideHeight;
+            dElev -= dOffset;
+            double positionZTop = dElev + dOffset;
+            double positionZBottom = dElev - dOffset;
             // 与所在层位置差值
             if (strFloorLevel != "绝对标高")
             {
                 // Any label other than "绝对标高" is taken as a level name, and all three values are
                 // shifted relative to it.
-                TransformElev2Relative(ref sideHeight, ref positionZTop, ref positionZBottom, strFloorLevel);
+                TransformElev2Relative(ref dElev, ref positionZTop, ref positionZBottom, strFloorLevel);
             }
             switch (eDimItemTyppe)
             {
@@ -366,7 +366,7 @@ namespace SeltaZo.DbOpening
                     dimLabelItem = "上：H=" + positionZTop.ToString("F3");
                     break;
                 case EDimItemType.eMid:
-                    dimLabelItem = "中：H=" + sideHeight.ToString("F3");
+                    dimLabelItem = "中：H=" + dElev.ToString("F3");
                     break;
                 case EDimItemType.eBottom:
                     dimLabelItem = "下：H=" + positionZBottom.ToString("F3");
