@@ -26,18 +26,18 @@ namespace SeltaZo.DbOpening
             elem2D = null;
             elem3D = null;
 
-            View m_2DElevView = ViewScene.m_viewOpening2D;
-            if (m_2DElevView == null)
+            View view2D = ViewScene.m_viewOpening2D;
+            if (view2D == null)
             {
                 elem3D = null;
                 return false;
             }
 
-            Document doc = m_2DElevView.Document;
+            Document doc = view2D.Document;
 
-            OpeningXData _openingXData = new OpeningXData();
+            OpeningXData openingXData = new OpeningXData();
             //获取开孔附着的Element
-            GetOpeningXDataBase(ref _openingXData);
+            GetOpeningXDataBase(ref openingXData);
 
             // The transaction is started only after the family type is resolved, so an early
             // return there leaves nothing open to roll back.
@@ -50,7 +50,7 @@ namespace SeltaZo.DbOpening
                 {
                     return false;
                 }
-                FamilySymbol symobl = oper.GetFamilySymble();
+                FamilySymbol symbol = oper.GetFamilySymble();
 
                 trans.Start();
 
@@ -61,9 +61,9 @@ namespace SeltaZo.DbOpening
                 // and returns false.
                 Level level = doc.GetElement(wallHost.LevelId) as Level;
 
-                symobl.ActivateFamilySymbol();
-                FamilyInstance ins = doc.Create.NewFamilyInstance(profile.m_position, symobl, wallHost,
-                    level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural) as FamilyInstance;
+                symbol.ActivateFamilySymbol();
+                FamilyInstance ins = doc.Create.NewFamilyInstance(profile.m_position, symbol, wallHost,
+                    level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 
                 //参数设置
                 double lenHeight = 0;
@@ -77,14 +77,14 @@ namespace SeltaZo.DbOpening
                 ins.GetParameter("宽度").Set(lenWidth);
 
                 //写入扩展数据
-                _openingXData.m_eOpeningProfile = 1;
-                _openingXData.m_dHeight = lenHeight;
-                _openingXData.m_dWidth = lenWidth;
+                openingXData.m_eOpeningProfile = (int)EOpeningProfile.eRect;
+                openingXData.m_dHeight = lenHeight;
+                openingXData.m_dWidth = lenWidth;
                 // The insert point is taken as the opening center, so with Z = 10 and height 2 the
                 // top is 11 and the bottom is 9.
-                _openingXData.m_dMaxZ = profile.m_position.Z + lenHeight / 2;
-                _openingXData.m_dMinZ = profile.m_position.Z - lenHeight / 2;
-                _openingXData.WriteOpeningXData(ins);
+                openingXData.m_dMaxZ = profile.m_position.Z + lenHeight / 2;
+                openingXData.m_dMinZ = profile.m_position.Z - lenHeight / 2;
+                openingXData.WriteOpeningXData(ins);
 
                 trans.Commit();
                 elem3D = ins;
@@ -371,22 +371,22 @@ namespace SeltaZo.DbOpening
                 return null;
             }
             // Half the opening height, in the same units as the "widthXheight" text.
-            double dBeamHeight = double.Parse(profileRect.m_dPoleSize.Split(new char[] { 'X' })[1]) / 2;
+            double dHalfHeight = double.Parse(profileRect.m_dPoleSize.Split(new char[] { 'X' })[1]) / 2;
             string str = string.Empty;
             // Fallback when checkLevel is 0 but no level named by the element is found: the
             // absolute elevation is kept.
             double LabelOpeningMid = SeltaZo.Assist.AssistFunc.feetToMM(profileRect.m_position.Z) / 1000;
 
-            Element e1 = profileRect.m_cutElement;
+            Element cutElem = profileRect.m_cutElement;
            
-            FilteredElementCollector levelCollector = new FilteredElementCollector(e1.Document)
+            FilteredElementCollector levelCollector = new FilteredElementCollector(cutElem.Document)
                     .WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Levels))
                     .WhereElementIsNotElementType();
 
             //自动计算
             if (SeltaZo.OpeningProfile.OpeningProfileBase.PublicPageData.checkLevel == 0)
             {
-                var list = e1.GetOrderedParameters();
+                var list = cutElem.GetOrderedParameters();
                 bool isLevel = false;
                 foreach (var para in list)
                 {
@@ -396,10 +396,10 @@ namespace SeltaZo.DbOpening
 
                 if (isLevel)
                 {
-                    Parameter eName = e1.GetParameter(SeltaZo.DataEnum.ConstString.strParaLevel);
-                    if (eName != null)
+                    Parameter paraLevel = cutElem.GetParameter(SeltaZo.DataEnum.ConstString.strParaLevel);
+                    if (paraLevel != null)
                     {
-                        string strLevelName = eName.AsValueString();
+                        string strLevelName = paraLevel.AsValueString();
 
 
                         foreach (Element itor in levelCollector)
@@ -444,8 +444,8 @@ namespace SeltaZo.DbOpening
                 LabelOpeningMid = SeltaZo.Assist.AssistFunc.feetToMM(profileRect.m_position.Z - dLevelHeight) / 1000;
             }
 
-            double LabelOpeningTop = LabelOpeningMid + SeltaZo.Assist.AssistFunc.feetToMM(dBeamHeight / 1000);
-            double LabelOpeningBottom = LabelOpeningMid - SeltaZo.Assist.AssistFunc.feetToMM(dBeamHeight / 1000);
+            double LabelOpeningTop = LabelOpeningMid + SeltaZo.Assist.AssistFunc.feetToMM(dHalfHeight / 1000);
+            double LabelOpeningBottom = LabelOpeningMid - SeltaZo.Assist.AssistFunc.feetToMM(dHalfHeight / 1000);
 
 
             //相对标高
