@@ -43,10 +43,10 @@ namespace SeltaZo.DbOpening
             return strSize;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string GetOpeningSize(bool bIsFeet, EHostObject m_eHostObject)
+        public override string GetOpeningSize(bool bIsFeet, EHostObject eHostObject)
         {
             // The opening size comes from the composite's own profile, not from its members.
-            return m_profile.GetOpeningSize(bIsFeet, m_eHostObject);
+            return m_profile.GetOpeningSize(bIsFeet, eHostObject);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void GetCompositeOpeningData(List<XYZ> lstPt, Document doc) { }

@@ -42,9 +42,9 @@ namespace SeltaZo.DbOpening
             return m_profile.GetCutSize(bIsFeet);
         }
 
-        public virtual string GetOpeningSize(bool bIsFeet, EHostObject m_eHostObject)
+        public virtual string GetOpeningSize(bool bIsFeet, EHostObject eHostObject)
         {
-            return m_profile.GetOpeningSize(bIsFeet, m_eHostObject);
+            return m_profile.GetOpeningSize(bIsFeet, eHostObject);
         }
 
         public virtual bool CreateOpeningFamilyInstance(ViewScene ViewScene, out Element elem3D, out Element elem2D, string strFloorLevel)
