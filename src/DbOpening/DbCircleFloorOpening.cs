@@ -385,7 +385,7 @@ namespace SeltaZo.DbOpening
                     // The diameter is converted from feet to millimetres by multiplying by 304.8.
                     // For example, 3.2808 ft becomes "D999.98784"; no rounding format is applied.
                     string strOpeningSize = "D" +
-                            (double.Parse(openingBase.m_profile.m_dPoleSize) *304.8).ToString();
+                            AssistFunc.feetToMM(double.Parse(openingBase.m_profile.m_dPoleSize)).ToString();
                     para.Set(strOpeningSize); //D1000
                 }
                 //洞口高程值-顶

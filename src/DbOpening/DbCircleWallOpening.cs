@@ -341,26 +341,26 @@ namespace SeltaZo.DbOpening
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningSize);
                 if (parameter != null)
                 {
-                    string strValue = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6088) + GetOpeningSize(bIsFeet: false, m_eHostObject);
-                    parameter.Set(strValue);
+                    string strOpeningSize = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6088) + GetOpeningSize(bIsFeet: false, m_eHostObject);
+                    parameter.Set(strOpeningSize);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElevTop);
                 if (parameter != null)
                 {
-                    string dimLabelItem = GetDimLabelItem(EDimItemType.eTop, strFloorLevel);
-                    parameter.Set(dimLabelItem);
+                    string strElevTop = GetDimLabelItem(EDimItemType.eTop, strFloorLevel);
+                    parameter.Set(strElevTop);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElevCenter);
                 if (parameter != null)
                 {
-                    string dimLabelItem2 = GetDimLabelItem(EDimItemType.eMid, strFloorLevel);
-                    parameter.Set(dimLabelItem2);
+                    string strElevCenter = GetDimLabelItem(EDimItemType.eMid, strFloorLevel);
+                    parameter.Set(strElevCenter);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElevBottom);
                 if (parameter != null)
                 {
-                    string dimLabelItem3 = GetDimLabelItem(EDimItemType.eBottom, strFloorLevel);
-                    parameter.Set(dimLabelItem3);
+                    string strElevBottom = GetDimLabelItem(EDimItemType.eBottom, strFloorLevel);
+                    parameter.Set(strElevBottom);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElev);
                 if (parameter != null)
@@ -395,28 +395,28 @@ namespace SeltaZo.DbOpening
                 {
                     // The size comes from the given opening's pole size, converted from feet to
                     // millimetres by 304.8. For example 0.5 ft becomes 152.4.
-                    string strValue = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6088) + (double.Parse(openingBase.m_profile.m_dPoleSize)*304.8).ToString();
-                    parameter.Set(strValue);
+                    string strOpeningSize = w5ZKg3pW0ZFXIXnktL.mgwGjaKeXN(6088) + AssistFunc.feetToMM(double.Parse(openingBase.m_profile.m_dPoleSize)).ToString();
+                    parameter.Set(strOpeningSize);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElevTop);
                 if (parameter != null)
                 {
                     // The elevation labels still come from this instance's own profile; only the
                     // floor plan is taken from openingBase.
-                    string dimLabelItem = GetDimLabelItem(EDimItemType.eTop, openingBase.m_strFloorPlan);
-                    parameter.Set(dimLabelItem);
+                    string strElevTop = GetDimLabelItem(EDimItemType.eTop, openingBase.m_strFloorPlan);
+                    parameter.Set(strElevTop);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElevCenter);
                 if (parameter != null)
                 {
-                    string dimLabelItem2 = GetDimLabelItem(EDimItemType.eMid, openingBase.m_strFloorPlan);
-                    parameter.Set(dimLabelItem2);
+                    string strElevCenter = GetDimLabelItem(EDimItemType.eMid, openingBase.m_strFloorPlan);
+                    parameter.Set(strElevCenter);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElevBottom);
                 if (parameter != null)
                 {
-                    string dimLabelItem3 = GetDimLabelItem(EDimItemType.eBottom, openingBase.m_strFloorPlan);
-                    parameter.Set(dimLabelItem3);
+                    string strElevBottom = GetDimLabelItem(EDimItemType.eBottom, openingBase.m_strFloorPlan);
+                    parameter.Set(strElevBottom);
                 }
                 parameter = elem.GetParameter(DbOpeningBase.m_strSharedParaOpeningElev);
                 if (parameter != null)
