@@ -258,7 +258,7 @@ namespace SeltaZo.DbOpening
 
             #region 板厚
             // Reads the slab thickness from its displayed value string and divides it by 12 * 50.8
-            // = 609.6. A thickness shown as "200" gives about 0.328, which is 200 mm expressed in
+            // = 609.6. A thickness shown as "200" gives about 0.328, which is 100 mm expressed in
             // feet.
             double floorThickness = ((double.Parse(floor.GetParameter("厚度").AsValueString())) / (12.0 * 50.8));
             #endregion
